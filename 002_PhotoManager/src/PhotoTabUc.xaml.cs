@@ -58,7 +58,7 @@ namespace PhotoManager
         /// </summary>
         private void prevPicBtn_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.OemBackTab)
+            if (e.Key == Key.OemBackTab || (e.Key == Key.Tab && Keyboard.Modifiers.HasFlag(ModifierKeys.Shift)))
             {
                 PreviousButtonAction();
                 return;
