@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using BusinessLib;
@@ -6,17 +5,7 @@ using NLog;
 using Xunit;
 
 namespace BusinessLib.Tests {
-	public class LibraryTests : IDisposable {
-		private readonly string mDir	= Path.Combine(Path.GetTempPath(), "LibraryTests-" + Guid.NewGuid());
-
-		public LibraryTests() {
-			Directory.CreateDirectory(mDir);
-		}
-
-		public void Dispose() {
-			Directory.Delete(mDir, true);
-		}
-
+	public class LibraryTests : TempFolderTest {
 		[Fact]
 		public void BaseDirListIsWrittenAndReadBack() {
 			string lPath	= Path.Combine(mDir, BaseDirEntries.BASEDIRLIST_FILE);

@@ -1,21 +1,10 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using BusinessLib;
 using Xunit;
 
 namespace BusinessLib.Tests {
-	public class TagStoreTests : IDisposable {
-		private readonly string mDir	= Path.Combine(Path.GetTempPath(), "TagStoreTests-" + Guid.NewGuid());
-
-		public TagStoreTests() {
-			Directory.CreateDirectory(mDir);
-		}
-
-		public void Dispose() {
-			Directory.Delete(mDir, true);
-		}
-
+	public class TagStoreTests : TempFolderTest {
 		private static TagEntryList MakeList() {
 			TagEntryList lList	= new TagEntryList();
 			lList.AddItem(new TagEntryItem(@"a\1.jpg", "beach,sun", ""));
