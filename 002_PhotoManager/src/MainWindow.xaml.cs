@@ -40,7 +40,9 @@ namespace PhotoManager
                 return;
             mBaseDirEntries.TagEntries.ReadFile(Path.Combine(mBaseDirEntries.BaseDir, BaseDirEntries.TAGENTRIES_FILE));
             searchTab.LoadSearchTab(mBaseDirEntries.BaseDir, mBaseDirEntries);
-            LoadTabsFromIndex(0, true);
+            // LoadSearchTab clears BaseDir when none of the listed repositories exists.
+            if (mBaseDirEntries.BaseDir != null)
+                LoadTabsFromIndex(0, true);
         }
 
         private void LoadTabsFromIndex(int aIdx, bool aResetPrevTags)

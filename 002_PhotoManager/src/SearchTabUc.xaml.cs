@@ -482,8 +482,9 @@ namespace PhotoManager
                 // valid entries.
                 repositoryCb.SelectedIndex = lRepositoryIdx >= 0 ? lRepositoryIdx : 0;
             }
-            // BaseDir is synced to what is shown, so a stale BaseDir is replaced by the fallback.
-            mBaseDirEntries.BaseDir = repositoryCb.SelectedValue.ToString();
+            // BaseDir is synced to what is shown, so a stale BaseDir is replaced by the fallback,
+            // or by null when no listed repository exists.
+            mBaseDirEntries.BaseDir = repositoryCb.SelectedValue?.ToString();
         }
     }
 }
