@@ -249,17 +249,22 @@ namespace PhotoManager
             }
 
             IgnoreEvents = true;
+            string lPrevBaseDir = mBaseDirEntries.BaseDir;
+            int lPrevIdx = mImagePathEntries.mCurIdx;
             mBaseDirEntries.mBaseDirPaths.Add(repoPath);
             mBaseDirEntries.BaseDir = repoPath;
             mImagePathEntries.mCurIdx = mBaseDirEntries.mBaseDirPaths.Count - 1;
 
             string lErrMsg;
-            // The path has already been added in memory, so if the save fails the list in memory
-            // and the list on disk no longer match.
+            // If the save fails, the path, BaseDir and index are put back, so the list in memory
+            // still matches the list on disk and the current repository stays selected.
             if (!Utility.WriteBaseDirList("baseDirList.xml",
                                           mBaseDirEntries.mBaseDirPaths, mBaseDirEntries.TagEntries,
                                           out lErrMsg))
             {
+                mBaseDirEntries.mBaseDirPaths.RemoveAt(mBaseDirEntries.mBaseDirPaths.Count - 1);
+                mBaseDirEntries.BaseDir = lPrevBaseDir;
+                mImagePathEntries.mCurIdx = lPrevIdx;
                 // Cleared before the message box, so events raised while the box is showing are
                 // not swallowed.
                 IgnoreEvents = false;
