@@ -49,7 +49,7 @@ namespace PhotoManager
         {
             if (IgnoreEvents)
                 return;
-            PreviousButtonAction();
+            WglUtility.ButtonActionExceptionLogging(PreviousButtonAction, "prevPicBtn_Click", "Previous Button");
         }
 
         /// <summary>
@@ -60,46 +60,46 @@ namespace PhotoManager
         {
             if (e.Key == Key.OemBackTab || (e.Key == Key.Tab && Keyboard.Modifiers.HasFlag(ModifierKeys.Shift)))
             {
-                PreviousButtonAction();
+                WglUtility.ButtonActionExceptionLogging(PreviousButtonAction, "prevPicBtn_KeyDown", "Previous Button");
                 return;
             }
             if (e.Key == Key.Tab)
-                NextButtonAction();
+                WglUtility.ButtonActionExceptionLogging(NextButtonAction, "prevPicBtn_KeyDown", "Previous Button");
         }
 
         private void nextPicBtn_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             if (IgnoreEvents)
                 return;
-            NextButtonAction();
+            WglUtility.ButtonActionExceptionLogging(NextButtonAction, "nextPicBtn_Click", "Next Button");
         }
 
         private void tagaddTagBtn_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             if (IgnoreEvents)
                 return;
-            AddTagTb(tagaddTagTb);
+            WglUtility.ButtonActionExceptionLogging(() => AddTagTb(tagaddTagTb), "tagaddTagBtn_Click", "Add Tag Button");
         }
 
         private void tagReplaceTagBtn_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             if (IgnoreEvents)
                 return;
-            ReplaceTagTb(prevTagTb);
+            WglUtility.ButtonActionExceptionLogging(() => ReplaceTagTb(prevTagTb), "tagReplaceTagBtn_Click", "Replace Tags Button");
         }
 
         private void tagmodifyTagBtn_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             if (IgnoreEvents)
                 return;
-            ModifyTagTb(tagmodifyTagTb);
+            WglUtility.ButtonActionExceptionLogging(() => ModifyTagTb(tagmodifyTagTb), "tagmodifyTagBtn_Click", "Modify Tag Button");
         }
 
         private void tagdeleteTagBtn_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             if (IgnoreEvents)
                 return;
-            DeleteTagTb();
+            WglUtility.ButtonActionExceptionLogging(DeleteTagTb, "tagdeleteTagBtn_Click", "Delete Tag Button");
         }
 
         private void tagaddTagTb_KeyDown(object sender, KeyEventArgs e)
@@ -108,7 +108,7 @@ namespace PhotoManager
                 return;
             if (e.Key != Key.Return)
                 return;
-            AddTagTb(tagaddTagTb);
+            WglUtility.ButtonActionExceptionLogging(() => AddTagTb(tagaddTagTb), "tagaddTagTb_KeyDown", "Add Tag Box");
         }
 
         private void tagmodifyTagTb_KeyDown(object sender, KeyEventArgs e)
@@ -117,7 +117,7 @@ namespace PhotoManager
                 return;
             if (e.Key != Key.Return)
                 return;
-            ModifyTagTb(tagmodifyTagTb);
+            WglUtility.ButtonActionExceptionLogging(() => ModifyTagTb(tagmodifyTagTb), "tagmodifyTagTb_KeyDown", "Modify Tag Box");
         }
 
         private void helpBtn_Click(object sender, System.Windows.RoutedEventArgs e)
