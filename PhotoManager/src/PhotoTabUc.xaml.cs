@@ -278,7 +278,7 @@ namespace PhotoManager
 
             // Every edit rewrites the whole tag file right away; a failed write leaves the change
             // only in memory and just reports it.
-            if (!Utility.BackupWriteFile(Path.Combine(mBaseDirEntries.BaseDir, "tagentries.xml"), mBaseDirEntries.TagEntries, out string err))
+            if (!Utility.BackupWriteFile(Path.Combine(mBaseDirEntries.BaseDir, BaseDirEntries.TAGENTRIES_FILE), mBaseDirEntries.TagEntries, out string err))
                 System.Windows.MessageBox.Show("Write tagentries.xml got err: " + err);
         }
 
@@ -319,7 +319,7 @@ namespace PhotoManager
             tagaddTagTb.Text = "";
             tagmodifyTagTb.Text = "";
 
-            if (!Utility.BackupWriteFile(Path.Combine(mBaseDirEntries.BaseDir, "tagentries.xml"), mBaseDirEntries.TagEntries, out string err))
+            if (!Utility.BackupWriteFile(Path.Combine(mBaseDirEntries.BaseDir, BaseDirEntries.TAGENTRIES_FILE), mBaseDirEntries.TagEntries, out string err))
                 System.Windows.MessageBox.Show("Write tagentries.xml got err: " + err);
         }
 
@@ -347,7 +347,7 @@ namespace PhotoManager
             tagaddTagTb.Text = "";
             tagmodifyTagTb.Text = "";
 
-            if (!Utility.BackupWriteFile(Path.Combine(mBaseDirEntries.BaseDir, "tagentries.xml"), mBaseDirEntries.TagEntries, out string err))
+            if (!Utility.BackupWriteFile(Path.Combine(mBaseDirEntries.BaseDir, BaseDirEntries.TAGENTRIES_FILE), mBaseDirEntries.TagEntries, out string err))
                 System.Windows.MessageBox.Show("Write tagentries.xml got err: " + err);
         }
 
@@ -383,7 +383,7 @@ namespace PhotoManager
             tagaddTagTb.Text = "";
             tagmodifyTagTb.Text = "";
 
-            if (!Utility.BackupWriteFile(Path.Combine(mBaseDirEntries.BaseDir, "tagentries.xml"), mBaseDirEntries.TagEntries, out string err))
+            if (!Utility.BackupWriteFile(Path.Combine(mBaseDirEntries.BaseDir, BaseDirEntries.TAGENTRIES_FILE), mBaseDirEntries.TagEntries, out string err))
                 System.Windows.MessageBox.Show("Write tagentries.xml got err: " + err);
         }
 

@@ -99,7 +99,7 @@ namespace PhotoManager
             if (search1Cb.SelectedItem != null)
             {
                 string lText1 = GetTagPortion(search1Cb.SelectedItem.ToString());
-                LoadSearchCb2(lText1, "ANY", "ANY");
+                LoadSearchCb2(lText1, TagCount.TAG_ANY, TagCount.TAG_ANY);
             }
 
             IgnoreEvents = false;
@@ -118,7 +118,7 @@ namespace PhotoManager
 
             string lText1 = GetTagPortion(search1Cb.SelectedItem.ToString());
             string lText2 = GetTagPortion(search2Cb.SelectedItem.ToString());
-            LoadSearchCb2(lText1, lText2, "ANY");
+            LoadSearchCb2(lText1, lText2, TagCount.TAG_ANY);
 
             IgnoreEvents = false;
         }
@@ -149,13 +149,13 @@ namespace PhotoManager
             // Stays -1 when aCurTag is not in the list, which leaves the first box with no
             // selection.
             int lCurSelIdx = -1;
-            List<TagCount> tcList = mBaseDirEntries.TagEntries.GetTagCounts1("ALL TAGGED");
+            List<TagCount> tcList = mBaseDirEntries.TagEntries.GetTagCounts1(TagCount.TAG_ALL);
 
             IgnoreEvents = true;
 
             search1Cb.Items.Clear();
             search1Cb.Items.Add("ALL TAGGED (all)");
-            if (aCurTag == "ALL TAGGED")
+            if (aCurTag == TagCount.TAG_ALL)
                 lCurSelIdx = 0;
             foreach (TagCount tc in tcList)
             {
@@ -164,7 +164,7 @@ namespace PhotoManager
                     lCurSelIdx = search1Cb.Items.Count - 1;
             }
             search1Cb.SelectedIndex = lCurSelIdx;
-            LoadSearchCb2(aCurTag, "ANY", "ANY");
+            LoadSearchCb2(aCurTag, TagCount.TAG_ANY, TagCount.TAG_ANY);
 
             IgnoreEvents = false;
         }
@@ -187,7 +187,7 @@ namespace PhotoManager
                     search2Cb.SelectedIndex = search2Cb.Items.Count - 1;
             }
 
-            LoadSearchCb3(aTag1, aTag2, "ANY");
+            LoadSearchCb3(aTag1, aTag2, TagCount.TAG_ANY);
         }
 
         /// <summary>
@@ -258,7 +258,7 @@ namespace PhotoManager
             string lErrMsg;
             // If the save fails, the path, BaseDir and index are put back, so the list in memory
             // still matches the list on disk and the current repository stays selected.
-            if (!Utility.WriteBaseDirList("baseDirList.xml",
+            if (!Utility.WriteBaseDirList(BaseDirEntries.BASEDIRLIST_FILE,
                                           mBaseDirEntries.mBaseDirPaths, mBaseDirEntries.TagEntries,
                                           out lErrMsg))
             {
@@ -286,14 +286,14 @@ namespace PhotoManager
         private void ChangeRepositorySelection()
         {
             bool lTagFileLoadSuccess = mBaseDirEntries.TagEntries.ReadFile(Path.Combine(mBaseDirEntries.BaseDir,
-                                                                                        "tagentries.xml"));
+                                                                                        BaseDirEntries.TAGENTRIES_FILE));
             if (!lTagFileLoadSuccess)
                 mBaseDirEntries.TagEntries = new TagEntryList();
 
             // "DO NOTHING" returns an empty list, so the tabs reload with no images until a search
             // or an untagged scan is run.
             mImagePathEntries.mImagePaths = FindImagesWithTag(mBaseDirEntries.BaseDir, mBaseDirEntries.TagEntries,
-                                                              "DO NOTHING", "", "");
+                                                              TagCount.TAG_DONOTHING, "", "");
             mImagePathEntries.mCurIdx = 0;
 
             mLoadTabsFromIndex(mImagePathEntries.mCurIdx, true);
@@ -301,7 +301,7 @@ namespace PhotoManager
             dirSelectUc.SetFileCounts(mBaseDirEntries.BaseDir, FileCounter, mBaseDirEntries);
 
             // Has to run after the tag file is read, because the tag counts come from TagEntries.
-            LoadSearchCb1("ALL TAGGED");
+            LoadSearchCb1(TagCount.TAG_ALL);
         }
 
         /// <summary>
@@ -317,10 +317,10 @@ namespace PhotoManager
             string lTag = aKey1;
             switch (aKey1)
             {
-                case "ALL TAGGED":
+                case TagCount.TAG_ALL:
                     lTag = null;
                     break;
-                case "DO NOTHING":
+                case TagCount.TAG_DONOTHING:
                     return new List<string>();
                 default:
                     break;
@@ -449,7 +449,7 @@ namespace PhotoManager
 
             dirSelectUc.SetFileCounts(aBaseDir, FileCounter, aFcArg);
 
-            LoadSearchCb1("ALL TAGGED");
+            LoadSearchCb1(TagCount.TAG_ALL);
 
             IgnoreEvents = false;
         }
