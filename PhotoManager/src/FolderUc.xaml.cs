@@ -33,7 +33,7 @@ namespace PhotoManager
             Initialize(aFileCounter, aFcArg);
         }
 
-        private void Initialize(object p1, object p2)
+        private void Initialize(object aFileCounter, object aFcArg)
         {
             SelectedPaths = new List<string>();
             // The counter arguments are deliberately ignored here, so the initial drive tree
@@ -85,13 +85,13 @@ namespace PhotoManager
             var src_cb = e.Source as CheckBox;
             if (src_cb == null)
                 return;
-            string hovered = src_cb.Tag as string;
-            if (hovered == null)
+            string dir_path = src_cb.Tag as string;
+            if (dir_path == null)
                 return;
-            if (src_cb?.IsChecked == true)
-                SelectedPaths.Add(hovered);
+            if (src_cb.IsChecked == true)
+                SelectedPaths.Add(dir_path);
             else
-                SelectedPaths.Remove(hovered);
+                SelectedPaths.Remove(dir_path);
         }
 
         /// <summary>
@@ -117,7 +117,7 @@ namespace PhotoManager
         }
 
         /// <summary>
-        /// This contructs tree items from a directory
+        /// This constructs tree items from a directory
         /// </summary>
         /// <param name="aPath">A DriveInfo, DirectoryInfo or string object</param>
         /// <param name="aFileCounter">A function that takes dir path strings and returns an int

@@ -145,8 +145,7 @@ namespace PhotoManager
                 return;
             }
             mRelPath = ExtractRelativePath(mBaseDirEntries.GetAbsoluteBaseDir(), aPath);
-            BitmapImage src = LoadImageFile(aPath);
-            mainPic.Source = src;
+            mainPic.Source = LoadImageFile(aPath);
         }
 
         internal void Load(bool aResetPrevTags, string aPath)
@@ -282,7 +281,7 @@ namespace PhotoManager
                 System.Windows.MessageBox.Show("Write tagentries.xml got err: " + err);
         }
 
-        private void ModifyTagTb(System.Windows.Controls.TextBox aInpTb)
+        private void ModifyTagTb(TextBox aInpTb)
         {
             if (tagpicTagsLb.SelectedIndex < 0)
             {
@@ -327,7 +326,7 @@ namespace PhotoManager
         /// Replace takes the comma separated text as the whole new tag list, unlike Add and Modify
         /// which reject commas; it does not check for blank input.
         /// </summary>
-        private void ReplaceTagTb(System.Windows.Controls.TextBox aInpTb)
+        private void ReplaceTagTb(TextBox aInpTb)
         {
             TagEntryItem te = mBaseDirEntries.TagEntries.GetRelPath(mRelPath);
             List<string> tg;
@@ -373,7 +372,7 @@ namespace PhotoManager
             }
             else
             {
-                tg =  te.IndividualTags;;
+                tg = te.IndividualTags;
                 tg.Add(s);
             }
             // The previous-tags box is refreshed so the set can be reused with Replace on the next

@@ -211,8 +211,7 @@ namespace PhotoManager
             System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog();
             if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                string lBaseDir = dialog.SelectedPath;
-                repoFileNameTextBox.Text = lBaseDir;
+                repoFileNameTextBox.Text = dialog.SelectedPath;
             }
         }
 
