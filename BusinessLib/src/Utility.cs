@@ -44,10 +44,8 @@ namespace BusinessLib {
 			//Write out baseDirList file
 			XElement baseDirs	= new XElement("BaseDirs",
 									from dir in aPaths
-									select new XElement("BaseDir", dir	));
-			XDocument doc	= new XDocument(new object[]{
-									baseDirs,
-							});
+									select new XElement("BaseDir", dir));
+			XDocument doc	= new XDocument(baseDirs);
 			doc.Save(aXmlFile);
 			return true;
 		}
